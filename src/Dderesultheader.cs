@@ -621,4 +621,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			_modkeys = mk;
 		}
 	}
+
+	public delegate void SISColumnHeaderClicked(object sender, ColumnHeaderClickedEventArgs e);
+	public delegate void SISColumnWidthChanged(object sender);
 }

@@ -1,0 +1,55 @@
+using System;
+using System.Collections;
+using ADODB;
+
+namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
+	/// <summary>
+	/// SISResults holds the results of one query: one SISResult for each row of
+	/// the recordset, and the mapping from column type to field index through
+	/// which they read their values
+	/// </summary>
+	public class SISResults : IEnumerable {
+		private Hashtable _htColTypeToIndex;
+		private ArrayList _columns;
+		private ArrayList _results;
+
+		public SISResults(SISConnection connection, Recordset rs) {
+			_htColTypeToIndex = new Hashtable();
+			_columns = new ArrayList();
+			for (int i = 0; i < rs.Fields.Count; i++) {
+				SISQuery.ColumnType ct = SISQuery.ColumnTypeFromString(rs.Fields[i].Name);
+				_htColTypeToIndex[ct] = i;
+				_columns.Add(ct);
+			}
+
+			_results = new ArrayList();
+			while (!rs.EOF) {
+				_results.Add(new SISResult(rs.Fields, this));
+				rs.MoveNext();
+			}
+			rs.Close();
+		}
+
+		public Hashtable ColTypeToIndex {
+			get {
+				return _htColTypeToIndex;
+			}
+		}
+
+		public ICollection Columns {
+			get {
+				return _columns;
+			}
+		}
+
+		public int Count {
+			get {
+				return _results.Count;
+			}
+		}
+
+		public IEnumerator GetEnumerator() {
+			return _results.GetEnumerator();
+		}
+	}
+}
