@@ -449,6 +449,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			tt = new Term();
 			tt.termtype=SISQuery.TermType.IsAbout;
 			tt.weight=weight;
+			tt.op=op;
 			tt.strSearch=strSearch;
 			_terms.Add(tt);
 		}
@@ -590,7 +591,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
             {
                 Term tx = (Term)_terms[iTerm];
 
-                if (tx.columntype != ct)
+                if (tx.termtype == SISQuery.TermType.SearchTerm && tx.columntype != ct)
                 {
                     if (bEndCurlStmt)
                     {
@@ -702,6 +703,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
                 int iTerm = 0;
                 _terms.Sort(new SortByColumn());
                 AddPureFuzzyGroup(sb, ref iTerm);
+                fFirst = (_terms.Count == 0);
 			}
 			else if(_terms.Count>0)
 			{

@@ -103,6 +103,33 @@ namespace SISCom.Tests {
 		}
 
 		[Fact]
+		public void IsAboutTakesItsOperator() {
+			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "foo", SISQuery.QueryOperator.And);
+			query.AddIsAbout("bar", 0.5f, SISQuery.QueryOperator.Or);
+			Assert.Contains("Contains (DocTitle,'foo') OR  CONTAINS ('ISABOUT (\"bar\" WEIGHT (0.5))')", Build(query));
+		}
+
+		[Fact]
+		public void PureFuzzyJoinsItsRestrictionsWithTheirOperator() {
+			SISQuery query = new SISQuery(SISQuery.QueryType.PureFuzzy);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "foo", SISQuery.QueryOperator.And);
+			query.AddRestriction(SISQuery.ColumnType.Size, "100", SISQuery.QueryOperator.And, SISQuery.RestrictionOperator.GreaterThan);
+			Assert.Contains("WHERE FreeText(DocTitle,' foo')  AND  (Size>100)  ORDER", Build(query));
+		}
+
+		[Fact]
+		public void PureFuzzyGroupEndsWithItsLastColumn() {
+			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "foo", SISQuery.QueryOperator.And);
+			query.BeginGroup(SISQuery.QueryOperator.Or, SISQuery.QueryType.PureFuzzy, false);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "bar", SISQuery.QueryOperator.And);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "baz", SISQuery.QueryOperator.And);
+			query.EndGroup(false);
+			Assert.Contains("WHERE (  Contains (DocTitle,'foo') OR (FreeText(DocTitle,' bar baz') ) ) ORDER", Build(query));
+		}
+
+		[Fact]
 		public void BuildQueryRefusesAnIncompleteQuery() {
 			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
 			Assert.Throws<Exception>(() => query.AddTerm(SISQuery.ColumnType.DocTitle, "", SISQuery.QueryOperator.And));
