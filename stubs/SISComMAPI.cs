@@ -1,5 +1,11 @@
-// Stand-in for the maker's native helper over MAPI and the index (SISComMAPI).
+// Stand-in for the maker's native helper over MAPI and the index (SISComMAPI):
+// CSISMAPIHelperClass works on the mail store of MailStore.cs.
 using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Security;
+using System.Text;
 
 namespace SISComMAPI {
 	public struct _FILETIME {
@@ -34,24 +40,179 @@ namespace SISComMAPI {
 		int DroppedOnOutlook();
 	}
 
+	/// <summary>
+	/// MAPI over the mail store of MailStore.cs. Handles are indexes into a table of the
+	/// profile and store folders that LogonProfile and OpenStore opened.
+	/// </summary>
 	public class CSISMAPIHelperClass : ISISMAPIHelper {
-		public void InitializeMAPI() { throw new NotImplementedException(); }
-		public void UninitializeMAPI() { throw new NotImplementedException(); }
-		public IntPtr LogonProfile(string strProfile) { throw new NotImplementedException(); }
-		public void LogoffProfile(IntPtr hProfile) { throw new NotImplementedException(); }
-		public IntPtr OpenStore(IntPtr hProfile, string strStoreEID) { throw new NotImplementedException(); }
-		public void CloseStore(IntPtr hStore) { throw new NotImplementedException(); }
-		public string GetXMLStoresHashInfo(string strProfiles) { throw new NotImplementedException(); }
-		public string SaveMsgToFile(IntPtr hStore, string strItemEID) { throw new NotImplementedException(); }
-		public void MoveMsgToTrash(IntPtr hStore, string strItemEID) { throw new NotImplementedException(); }
-		public void DeleteMsg(IntPtr hStore, string strItemEID) { throw new NotImplementedException(); }
-		public void SetMailMessageUnread(IntPtr hStore, string strItemEID, int unread) { throw new NotImplementedException(); }
-		public void GetTagFromMailMessage(IntPtr hStore, string strItemEID, string strTag, ref string strValue) { throw new NotImplementedException(); }
-		public void AddTagToMailMessage(IntPtr hStore, string strItemEID, string strTag, string strValue, int replace) { throw new NotImplementedException(); }
-		public void GetPropsFromMailMessage(IntPtr hStore, string strItemEID, int propCount, uint[] props, string[] values) { throw new NotImplementedException(); }
-		public string CurrentUser(IntPtr hProfile) { throw new NotImplementedException(); }
-		public void EnumerateAllMessages(IntPtr hProfile, ISISCallbacks callbacks) { throw new NotImplementedException(); }
-		public int DroppedOnOutlook() { throw new NotImplementedException(); }
+		private ArrayList _folders;
+
+		public void InitializeMAPI() {
+			_folders = new ArrayList();
+		}
+
+		public void UninitializeMAPI() {
+			_folders = null;
+		}
+
+		private IntPtr Handle(string strFolder) {
+			_folders.Add(strFolder);
+			return new IntPtr(_folders.Count);
+		}
+
+		private string Folder(IntPtr h) {
+			return (string) _folders[h.ToInt32() - 1];
+		}
+
+		private MailMessage Message(IntPtr hStore, string strItemEID) {
+			return new MailMessage(MailStore.MessageFile(Folder(hStore), strItemEID));
+		}
+
+		public IntPtr LogonProfile(string strProfile) {
+			string strFolder = MailStore.ProfileFolder(strProfile);
+			if (strFolder == null) {
+				throw new Exception("No profile " + strProfile);
+			}
+			return Handle(strFolder);
+		}
+
+		public void LogoffProfile(IntPtr hProfile) {
+			_folders[hProfile.ToInt32() - 1] = null;
+		}
+
+		public IntPtr OpenStore(IntPtr hProfile, string strStoreEID) {
+			return Handle(MailStore.StoreFolder(Folder(hProfile), strStoreEID));
+		}
+
+		public void CloseStore(IntPtr hStore) {
+			_folders[hStore.ToInt32() - 1] = null;
+		}
+
+		/// <summary>
+		/// The stores of the profiles named one a line, as STORE elements
+		/// </summary>
+		public string GetXMLStoresHashInfo(string strProfiles) {
+			StringBuilder sb = new StringBuilder("<STORES>");
+			foreach (string strLine in strProfiles.Split('\n')) {
+				string strProfile = strLine.Trim();
+				string strFolder = MailStore.ProfileFolder(strProfile);
+				if (strProfile.Length == 0 || strFolder == null) {
+					continue;
+				}
+				foreach (string strStore in MailStore.StoreFolders(strFolder)) {
+					sb.AppendFormat("<STORE><ENTRYID>{0}</ENTRYID><NAME>{1}</NAME><PROFILE>{2}</PROFILE></STORE>",
+						MailStore.StoreEID(strStore), SecurityElement.Escape(Path.GetFileName(strStore)), SecurityElement.Escape(strProfile));
+				}
+			}
+			sb.Append("</STORES>");
+			return sb.ToString();
+		}
+
+		public string SaveMsgToFile(IntPtr hStore, string strItemEID) {
+			string strFile = Path.Combine(Path.GetTempPath(), strItemEID + ".msg");
+			File.Copy(MailStore.MessageFile(Folder(hStore), strItemEID), strFile, true);
+			return strFile;
+		}
+
+		public void MoveMsgToTrash(IntPtr hStore, string strItemEID) {
+			string strFile = MailStore.MessageFile(Folder(hStore), strItemEID);
+			string strTrash = MailStore.Find(Folder(hStore), "Deleted Items");
+			if (strTrash == null) {
+				strTrash = Directory.CreateDirectory(Path.Combine(Folder(hStore), "Deleted Items")).FullName;
+			}
+			File.Move(strFile, Path.Combine(strTrash, Path.GetFileName(strFile)));
+		}
+
+		public void DeleteMsg(IntPtr hStore, string strItemEID) {
+			File.Delete(MailStore.MessageFile(Folder(hStore), strItemEID));
+		}
+
+		public void SetMailMessageUnread(IntPtr hStore, string strItemEID, int unread) {
+			Message(hStore, strItemEID)["Unread"] = unread != 0 ? "True" : "False";
+		}
+
+		public void GetTagFromMailMessage(IntPtr hStore, string strItemEID, string strTag, ref string strValue) {
+			strValue = Message(hStore, strItemEID)[strTag];
+		}
+
+		public void AddTagToMailMessage(IntPtr hStore, string strItemEID, string strTag, string strValue, int replace) {
+			MailMessage msg = Message(hStore, strItemEID);
+			if (replace != 0 || msg[strTag] == null) {
+				msg[strTag] = strValue;
+			}
+		}
+
+		/// <summary>
+		/// The fields of a message asked for by property tag (the property id is its upper half)
+		/// </summary>
+		public void GetPropsFromMailMessage(IntPtr hStore, string strItemEID, int propCount, uint[] props, string[] values) {
+			MailMessage msg = Message(hStore, strItemEID);
+			for (int i = 0; i < propCount; i++) {
+				string strName = null;
+				switch (props[i] >> 16) {
+					case 0x001A:
+						strName = "MessageClass";
+						break;
+					case 0x0037:
+						strName = "Subject";
+						break;
+					case 0x0C1A:
+						strName = "From";
+						break;
+					case 0x0E03:
+						strName = "Cc";
+						break;
+					case 0x0E04:
+						strName = "To";
+						break;
+					case 0x0E06:
+						strName = "Received";
+						break;
+					case 0x0E1B:
+						strName = "HasAttachments";
+						break;
+				}
+				values[i] = strName != null ? msg[strName] : null;
+			}
+		}
+
+		/// <summary>
+		/// The owner named in the profile's first store that names one
+		/// </summary>
+		public string CurrentUser(IntPtr hProfile) {
+			foreach (string strStore in MailStore.StoreFolders(Folder(hProfile))) {
+				string strFile = Path.Combine(strStore, "UserName");
+				if (File.Exists(strFile)) {
+					return File.ReadAllText(strFile).Trim();
+				}
+			}
+			return null;
+		}
+
+		public void EnumerateAllMessages(IntPtr hProfile, ISISCallbacks callbacks) {
+			int cancel = 0;
+			foreach (string strStore in MailStore.StoreFolders(Folder(hProfile))) {
+				foreach (string strFile in MailStore.Messages(strStore)) {
+					MailMessage msg = new MailMessage(strFile);
+					_FILETIME ft = new _FILETIME();
+					if (msg["Received"] != null) {
+						long ftl = DateTime.Parse(msg["Received"], CultureInfo.InvariantCulture).ToFileTime();
+						ft.dwLowDateTime = (uint) ftl;
+						ft.dwHighDateTime = (uint) (ftl >> 32);
+					}
+					callbacks.MessageSeen(0, MailStore.MessageUrl(strFile), msg["Subject"], msg["SubjectPrefix"], msg["ConversationID"], null,
+						msg["From"], msg["To"], msg["Cc"], msg["Bcc"], msg["InternetID"], msg["ReplyTo"], msg["MessageClass"], ft,
+						MailStore.IsTrue(msg["Unread"]) ? 1 : 0, MailStore.IsTrue(msg["HasAttachments"]) ? 1 : 0, ref cancel);
+					if (cancel != 0) {
+						return;
+					}
+				}
+			}
+		}
+
+		public int DroppedOnOutlook() {
+			return 0;
+		}
 	}
 
 	public interface IQueryStatsHelper {

@@ -15,6 +15,24 @@ namespace SISCom.Tests {
 			Folder = Path.Combine(Path.GetTempPath(), "siscom-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
 			Environment.SetEnvironmentVariable("SISCOM_STUBS", Folder);
+			File.WriteAllLines(Path.Combine(Folder, "startaddresses.txt"), new string[] { "MAIL://default", "FILE://C:/Documents" });
+			Directory.CreateDirectory(Path.Combine(Folder, "mail/default/Mailbox"));
+			File.WriteAllText(Path.Combine(Folder, "mail/default/Mailbox/UserName"), "Alice Archer");
+		}
+
+		/// <summary>
+		/// Writes a message into a folder (levels joined by '\\') of the default profile's store
+		/// Mailbox and gives its path as the index has it
+		/// </summary>
+		public static string Message(string strFolder, string strEID, params string[] lines) {
+			string strDir = Path.Combine(Folder, "mail/default/Mailbox/" + strFolder.Replace('\\', '/'));
+			Directory.CreateDirectory(strDir);
+			File.WriteAllLines(Path.Combine(strDir, strEID), lines);
+			return "MAIL://default/Mailbox/" + strFolder + "/" + strEID;
+		}
+
+		public static string MessageFile(string strFolder, string strEID) {
+			return Path.Combine(Folder, "mail/default/Mailbox/" + strFolder.Replace('\\', '/') + "/" + strEID);
 		}
 
 		/// <summary>
