@@ -1,6 +1,12 @@
-// Stand-in for the search service's gatherer administration (MSSCTLB, MSSITLB).
+// Stand-in for the search service's gatherer administration (MSSCTLB, MSSITLB): one
+// application with one project, whose start addresses are the lines of
+// <SISCOM_STUBS>/startaddresses.txt. Pause and Resume write the project's state, Paused or
+// Running, to <SISCOM_STUBS>/projectstate.txt, where the next manager finds it.
+// CGatherNotifyClass adds each change notification to <SISCOM_STUBS>/notify.log: its code,
+// a tab and its URL.
 using System;
 using System.Collections;
+using System.IO;
 
 namespace MSSCTLB {
 	public interface IGatherApplications : IEnumerable {
@@ -32,22 +38,87 @@ namespace MSSCTLB {
 	public class CGatheringManagerClass {
 		public IGatherApplications GatherApplications {
 			get {
-				throw new NotImplementedException();
+				return new GatherList(new GatherApplication());
 			}
 		}
 	}
 
 	public class CGatherNotifyClass {
 		public void Init(string strApplication, string strProject, object scope) {
-			throw new NotImplementedException();
 		}
 
 		public void AddScope(string strScope) {
-			throw new NotImplementedException();
 		}
 
 		public void OnDataChange(int code, string strURL, string strOldURL) {
-			throw new NotImplementedException();
+			File.AppendAllText(Path.Combine(Catalog.Folder, "notify.log"), code + "\t" + strURL + Environment.NewLine);
+		}
+	}
+
+	internal class GatherList : IGatherApplications, IProjects, IStartAddresses {
+		private ArrayList _items;
+
+		public GatherList(ArrayList items) {
+			_items = items;
+		}
+
+		public GatherList(object item) {
+			_items = new ArrayList();
+			_items.Add(item);
+		}
+
+		public IEnumerator GetEnumerator() {
+			return _items.GetEnumerator();
+		}
+	}
+
+	internal class GatherApplication : IGatherApplication {
+		public IProjects GatherProjects {
+			get {
+				return new GatherList(new GatherProject());
+			}
+		}
+	}
+
+	internal class GatherProject : IGatherProjectAdmin, IGatherAdmin {
+		public IGatherAdmin Gather {
+			get {
+				return this;
+			}
+		}
+
+		public IStartAddresses StartAddresses {
+			get {
+				ArrayList addresses = new ArrayList();
+				foreach (string strLine in File.ReadAllLines(Path.Combine(Catalog.Folder, "startaddresses.txt"))) {
+					if (strLine.Trim().Length > 0) {
+						addresses.Add(new StartAddress(strLine.Trim()));
+					}
+				}
+				return new GatherList(addresses);
+			}
+		}
+
+		public void Pause() {
+			File.WriteAllText(Path.Combine(Catalog.Folder, "projectstate.txt"), "Paused");
+		}
+
+		public void Resume() {
+			File.WriteAllText(Path.Combine(Catalog.Folder, "projectstate.txt"), "Running");
+		}
+	}
+
+	internal class StartAddress : IStartAddress, MSSITLB.IStartAddress3 {
+		private string _strURL;
+
+		public StartAddress(string strURL) {
+			_strURL = strURL;
+		}
+
+		public string URL {
+			get {
+				return _strURL;
+			}
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the maker's native helper over MAPI and the index (SISComMAPI):
-// CSISMAPIHelperClass works on the mail store of MailStore.cs.
+// CSISMAPIHelperClass works on the mail store of MailStore.cs, CQueryStatsHelperClass
+// counts words over the catalog of Catalog.cs.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -223,12 +224,55 @@ namespace SISComMAPI {
 		void QueryStatsForDoc(string strWord, uint docID, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence);
 	}
 
+	/// <summary>
+	/// Query statistics over the catalog of the index (Catalog.cs)
+	/// </summary>
 	public class CQueryStatsHelperClass : IQueryStatsHelper {
-		public void Initialize() { throw new NotImplementedException(); }
-		public void SetIndex(string strIndex) { throw new NotImplementedException(); }
-		public void QueryStats(string strWord, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) { throw new NotImplementedException(); }
-		public void QueryStatsWithString(string strQuery, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) { throw new NotImplementedException(); }
-		public void QueryStatsForDoc(string strWord, uint docID, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) { throw new NotImplementedException(); }
+		private string _strIndex;
+
+		public void Initialize() {
+		}
+
+		public void SetIndex(string strIndex) {
+			_strIndex = strIndex;
+		}
+
+		/// <summary>
+		/// nTotal the rows that hold the words, nMin and nMax the fewest and most times that
+		/// they occur in one of them
+		/// </summary>
+		private void Stats(ArrayList rows, ArrayList words, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) {
+			nMin = nMax = nTotal = 0;
+			nConfidence = 100;
+			foreach (string[] row in rows) {
+				uint n = (uint) Catalog.Count(row, words);
+				if (n > 0) {
+					nMin = nTotal == 0 ? n : Math.Min(nMin, n);
+					nMax = Math.Max(nMax, n);
+					nTotal++;
+				}
+			}
+		}
+
+		public void QueryStats(string strWord, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) {
+			Stats(new Catalog(_strIndex).Rows, Catalog.Words(strWord), out nMin, out nMax, out nTotal, out nConfidence);
+		}
+
+		public void QueryStatsWithString(string strQuery, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) {
+			Stats(new Catalog(_strIndex).Rows, Catalog.QuotedWords(strQuery), out nMin, out nMax, out nTotal, out nConfidence);
+		}
+
+		public void QueryStatsForDoc(string strWord, uint docID, out uint nMin, out uint nMax, out uint nTotal, out uint nConfidence) {
+			Catalog catalog = new Catalog(_strIndex);
+			int iWorkID = catalog.ColumnIndex("WorkID");
+			ArrayList rows = new ArrayList();
+			foreach (string[] row in catalog.Rows) {
+				if (row[iWorkID] == docID.ToString()) {
+					rows.Add(row);
+				}
+			}
+			Stats(rows, Catalog.Words(strWord), out nMin, out nMax, out nTotal, out nConfidence);
+		}
 	}
 
 	public interface INTFileHelper {
