@@ -1,6 +1,7 @@
 // Stand-in for the maker's native helper over MAPI and the index (SISComMAPI):
 // CSISMAPIHelperClass works on the mail store of MailStore.cs, CQueryStatsHelperClass
-// counts words over the catalog of Catalog.cs.
+// counts words over the catalog of Catalog.cs, CNTFileHelperClass keeps a file's tags
+// in files beside it.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -280,8 +281,23 @@ namespace SISComMAPI {
 		void AddPropToFile(string strPath, string strTag, string strValue, int replace);
 	}
 
+	/// <summary>
+	/// A file's named tags, each kept as an NTFS stream would be: in a file beside it named file:tag
+	/// </summary>
 	public class CNTFileHelperClass : INTFileHelper {
-		public void GetPropFromFile(string strPath, string strTag, ref string strValue) { throw new NotImplementedException(); }
-		public void AddPropToFile(string strPath, string strTag, string strValue, int replace) { throw new NotImplementedException(); }
+		public void GetPropFromFile(string strPath, string strTag, ref string strValue) {
+			if (File.Exists(strPath + ":" + strTag)) {
+				strValue = File.ReadAllText(strPath + ":" + strTag);
+			}
+		}
+
+		public void AddPropToFile(string strPath, string strTag, string strValue, int replace) {
+			if (!File.Exists(strPath)) {
+				throw new FileNotFoundException("No file " + strPath);
+			}
+			if (replace != 0 || !File.Exists(strPath + ":" + strTag)) {
+				File.WriteAllText(strPath + ":" + strTag, strValue);
+			}
+		}
 	}
 }

@@ -22,16 +22,10 @@ namespace SISCom.Tests {
 			Assert.Equal("Running", Read("projectstate.txt"));
 
 			TestData.Catalog("Gather", "Path\tDocTitle", "FILE:C:\\docs\\plan.doc\tPlan");
-			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
-			query.Index = "Gather";
-			query.AddTerm(SISQuery.ColumnType.All, "plan", SISQuery.QueryOperator.And);
-			query.BuildQuery();
 			File.Delete(Path.Combine(TestData.Folder, "notify.log"));
 			SISControl.ForceURLUpdate("FILE:C:\\docs\\a.doc");
 			SISControl.TellGatherURLChanged("FILE:C:\\docs\\a.doc");
-			foreach (SISResult result in query.DoQuery()) {
-				result.ForceGatherUpdate();
-			}
+			((SISResult) TestData.Search("Gather", "plan")[0]).ForceGatherUpdate();
 			Assert.Equal("1\tFILE:C:\\docs\\a.doc\n0\tFILE:C:\\docs\\a.doc\n2\tFILE:C:\\docs\\a.doc\n1\tFILE:C:\\docs\\plan.doc\n0\tFILE:C:\\docs\\plan.doc\n",
 				Read("notify.log").Replace("\r", ""));
 		}

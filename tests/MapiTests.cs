@@ -89,14 +89,7 @@ namespace SISCom.Tests {
 			TestData.Catalog("Mail", "Path\tDocTitle",
 				"MAIL://default/Mailbox/Inbox/0E07\tBudget review",
 				"MAIL://default/Mailbox/Deleted Items/0E08\tBudget review");
-			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
-			query.Index = "Mail";
-			query.AddTerm(SISQuery.ColumnType.DocTitle, "budget", SISQuery.QueryOperator.And);
-			query.BuildQuery();
-			ArrayList results = new ArrayList();
-			foreach (SISResult result in query.DoQuery()) {
-				results.Add(result);
-			}
+			ArrayList results = TestData.Search("Mail", "budget");
 			SISResult inbox = (SISResult) results[0], deleted = (SISResult) results[1];
 
 			string strValue;

@@ -36,15 +36,7 @@ namespace SISCom.Tests {
 			TestData.Catalog("Outlook", "Path\tDocTitle",
 				"MAIL://default/Mailbox/Inbox\\Projects/0F01\tBudget review",
 				"MAIL://default/Mailbox/Calendar/0F02\tProject meeting");
-			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
-			query.Index = "Outlook";
-			query.AddTerm(SISQuery.ColumnType.All, "budget", SISQuery.QueryOperator.Or);
-			query.AddTerm(SISQuery.ColumnType.All, "meeting", SISQuery.QueryOperator.Or);
-			query.BuildQuery();
-			ArrayList results = new ArrayList();
-			foreach (SISResult result in query.DoQuery()) {
-				results.Add(result);
-			}
+			ArrayList results = TestData.Search("Outlook", "budget", "meeting");
 			SISResult mail = (SISResult) results[0], appointment = (SISResult) results[1];
 
 			Assert.Equal(new string[] { "MailItem: Budget review; To: Alice Archer" }, Displayed(delegate { mail.Open(false, null); }));

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using Microsoft.Research.ASI.Adapt.Projects.SISCom;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,6 +31,25 @@ namespace SISCom.Tests {
 			Directory.CreateDirectory(strDir);
 			File.WriteAllLines(Path.Combine(strDir, strEID), lines);
 			return "MAIL://default/Mailbox/" + strFolder + "/" + strEID;
+		}
+
+		/// <summary>
+		/// The results of a search of an index for any of the words
+		/// </summary>
+		public static ArrayList Search(string strIndex, params string[] words) {
+			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
+			query.Index = strIndex;
+			foreach (string strWord in words) {
+				query.AddTerm(SISQuery.ColumnType.All, strWord, SISQuery.QueryOperator.Or);
+			}
+			query.AddReturnColumn(SISQuery.ColumnType.DocFormat);
+			query.AddReturnColumn(SISQuery.ColumnType.FileType);
+			query.BuildQuery();
+			ArrayList results = new ArrayList();
+			foreach (SISResult result in query.DoQuery()) {
+				results.Add(result);
+			}
+			return results;
 		}
 
 		public static string MessageFile(string strFolder, string strEID) {
