@@ -446,11 +446,13 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 								_columnsShown[i].Width = _rgWidths[i];
 							i = _nAfter-1;
 							fMoved = true;
-							while( cToFlex != 0 && fMoved != false)
+							while( cToFlex != 0 )
 							{
 								i++;
 								if( i == _columnsShown.Length)
 								{
+									if( !fMoved )
+										break;
 									fMoved = false;
 									i = _nAfter;
 								}

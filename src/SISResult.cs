@@ -816,7 +816,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			else {
 				SHFILEOPSTRUCT FileOp = new SHFILEOPSTRUCT();
 				FileOp.wFunc = FILEOP_ENUM.FO_DELETE;
-				FileOp.pFrom = this.Path;
+				FileOp.pFrom = this.Path.Substring(SISControl.__strFile.Length) + '\0';
 				FileOp.pTo = null;
 				FileOp.fFlags = FILEOP_FLAGS_ENUM.FOF_ALLOWUNDO;
 				SHFileOperation(ref FileOp);

@@ -38,5 +38,15 @@ namespace SISCom.Tests {
 			Assert.True(result.GetActualTag("Project", out strValue));
 			Assert.Equal("Search", strValue);
 		}
+
+		[Fact]
+		public void DeletingAFileResultMovesItToTheTrash() {
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestData.Folder, "data"));
+			string strFile = NewFile("deleted plan.doc");
+			Find(strFile).DeleteOrMoveItemToWastkebasket();
+			Assert.False(File.Exists(strFile));
+			Assert.True(File.Exists(Path.Combine(TestData.Folder, "data/Trash/files/deleted plan.doc")));
+			Assert.Contains("Path=" + strFile.Replace(" ", "%20"), File.ReadAllLines(Path.Combine(TestData.Folder, "data/Trash/info/deleted plan.doc.trashinfo")));
+		}
 	}
 }

@@ -15,13 +15,13 @@ namespace SISCom.Tests {
 
 		[Fact]
 		public void ControlsTheGatherer() {
+			TestData.Catalog("Gather", "Path\tDocTitle", "FILE:C:\\docs\\plan.doc\tPlan");
 			Assert.Equal(new string[] { "MAIL://default", "FILE://C:/Documents" }, SISControl.StartPages);
 			SISControl.PauseIndexing();
 			Assert.Equal("Paused", Read("projectstate.txt"));
 			SISControl.ResumeIndexing();
 			Assert.Equal("Running", Read("projectstate.txt"));
 
-			TestData.Catalog("Gather", "Path\tDocTitle", "FILE:C:\\docs\\plan.doc\tPlan");
 			File.Delete(Path.Combine(TestData.Folder, "notify.log"));
 			SISControl.ForceURLUpdate("FILE:C:\\docs\\a.doc");
 			SISControl.TellGatherURLChanged("FILE:C:\\docs\\a.doc");
