@@ -10,16 +10,12 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 	/// </summary>
 	public class SISResults : IEnumerable {
 		private Hashtable _htColTypeToIndex;
-		private ArrayList _columns;
 		private ArrayList _results;
 
 		public SISResults(SISConnection connection, Recordset rs) {
 			_htColTypeToIndex = new Hashtable();
-			_columns = new ArrayList();
 			for (int i = 0; i < rs.Fields.Count; i++) {
-				SISQuery.ColumnType ct = SISQuery.ColumnTypeFromString(rs.Fields[i].Name);
-				_htColTypeToIndex[ct] = i;
-				_columns.Add(ct);
+				_htColTypeToIndex[SISQuery.ColumnTypeFromString(rs.Fields[i].Name)] = i;
 			}
 
 			_results = new ArrayList();
@@ -38,7 +34,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 
 		public ICollection Columns {
 			get {
-				return _columns;
+				return _htColTypeToIndex.Keys;
 			}
 		}
 
