@@ -27,10 +27,13 @@ internal class MailStore {
 		return Find(Path.Combine(Catalog.Folder, "mail"), strProfile);
 	}
 
-	public static string[] StoreFolders(string strProfileFolder) {
-		string[] rgStores = Directory.GetDirectories(strProfileFolder);
-		Array.Sort(rgStores);
-		return rgStores;
+	/// <summary>
+	/// The folders in a folder, by name: a profile's stores, a store's or a folder's folders
+	/// </summary>
+	public static string[] SubFolders(string strFolder) {
+		string[] rgFolders = Directory.GetDirectories(strFolder);
+		Array.Sort(rgFolders);
+		return rgFolders;
 	}
 
 	public static string StoreEID(string strStoreFolder) {
@@ -42,7 +45,7 @@ internal class MailStore {
 	}
 
 	public static string StoreFolder(string strProfileFolder, string strStoreEID) {
-		foreach (string strStore in StoreFolders(strProfileFolder)) {
+		foreach (string strStore in SubFolders(strProfileFolder)) {
 			if (String.Compare(StoreEID(strStore), strStoreEID, true) == 0) {
 				return strStore;
 			}

@@ -69,7 +69,7 @@ namespace Microsoft.Office.Interop.Outlook {
 		public Folders Folders {
 			get {
 				ArrayList folders = new ArrayList();
-				foreach (string strStore in MailStore.StoreFolders(MailStore.ProfileFolder(_strProfile))) {
+				foreach (string strStore in MailStore.SubFolders(MailStore.ProfileFolder(_strProfile))) {
 					folders.Add(new MAPIFolder(strStore, MailStore.StoreEID(strStore)));
 				}
 				return new Folders(folders);
@@ -124,10 +124,8 @@ namespace Microsoft.Office.Interop.Outlook {
 
 		public Folders Folders {
 			get {
-				string[] rgFolders = Directory.GetDirectories(_strFolder);
-				Array.Sort(rgFolders);
 				ArrayList folders = new ArrayList();
-				foreach (string strFolder in rgFolders) {
+				foreach (string strFolder in MailStore.SubFolders(_strFolder)) {
 					folders.Add(new MAPIFolder(strFolder, _strStoreID));
 				}
 				return new Folders(folders);

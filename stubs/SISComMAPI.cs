@@ -101,7 +101,7 @@ namespace SISComMAPI {
 				if (strProfile.Length == 0 || strFolder == null) {
 					continue;
 				}
-				foreach (string strStore in MailStore.StoreFolders(strFolder)) {
+				foreach (string strStore in MailStore.SubFolders(strFolder)) {
 					sb.AppendFormat("<STORE><ENTRYID>{0}</ENTRYID><NAME>{1}</NAME><PROFILE>{2}</PROFILE></STORE>",
 						MailStore.StoreEID(strStore), SecurityElement.Escape(Path.GetFileName(strStore)), SecurityElement.Escape(strProfile));
 				}
@@ -182,7 +182,7 @@ namespace SISComMAPI {
 		/// The owner named in the profile's first store that names one
 		/// </summary>
 		public string CurrentUser(IntPtr hProfile) {
-			foreach (string strStore in MailStore.StoreFolders(Folder(hProfile))) {
+			foreach (string strStore in MailStore.SubFolders(Folder(hProfile))) {
 				string strFile = Path.Combine(strStore, "UserName");
 				if (File.Exists(strFile)) {
 					return File.ReadAllText(strFile).Trim();
@@ -193,7 +193,7 @@ namespace SISComMAPI {
 
 		public void EnumerateAllMessages(IntPtr hProfile, ISISCallbacks callbacks) {
 			int cancel = 0;
-			foreach (string strStore in MailStore.StoreFolders(Folder(hProfile))) {
+			foreach (string strStore in MailStore.SubFolders(Folder(hProfile))) {
 				foreach (string strFile in MailStore.Messages(strStore)) {
 					MailMessage msg = new MailMessage(strFile);
 					_FILETIME ft = new _FILETIME();
