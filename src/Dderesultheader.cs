@@ -25,6 +25,8 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 		public static extern IntPtr GetDesktopWindow();
 		[DllImport("user32.dll")]
 		public static extern IntPtr GetWindowDC(IntPtr hwnd);
+		[DllImport("user32.dll")]
+		public static extern int ReleaseDC(IntPtr hwnd, IntPtr hdc);
 		[DllImport("gdi32.dll")]
 		public static extern ulong BitBlt(IntPtr hDestDC, int x,int y,int nWidth,int nHeight,IntPtr hSrcDC,int xSrc,int ySrc,int dwRop);
 
@@ -95,6 +97,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 		Rectangle		_rcSnapshot;
 
 		Graphics		_gDesktop;
+		IntPtr			_hdcDesktop;
 		Graphics		_gImageBackDrop;
 
 		int[]			_rgWidths;
@@ -372,7 +375,8 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 		void StartDraggingHeader(Rectangle rc)
 		{
 			_fHaveSnapShot = false;
-			_gDesktop = Graphics.FromHdc(GetWindowDC(GetDesktopWindow()));
+			_hdcDesktop = GetWindowDC(GetDesktopWindow());
+			_gDesktop = Graphics.FromHdc(_hdcDesktop);
 			_imageBackDrop = new Bitmap(rc.Width,rc.Height,_gDesktop);
 			_gImageBackDrop = Graphics.FromImage(_imageBackDrop);
 
@@ -381,6 +385,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 		{
 			ReplaceDesktopImage();
 			_gDesktop.Dispose();
+			ReleaseDC(GetDesktopWindow(), _hdcDesktop);
 			_gImageBackDrop.Dispose();
 			_gDesktop = null;
 			_imageBackDrop = null;
@@ -392,6 +397,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			IntPtr	ptWindow = GetWindowDC(IntPtr.Zero);
 
 			BitBlt(ptDragDropBackDrop,0,0,rc.Width,rc.Height,ptWindow, rc.X, rc.Y, SRCCOPY | CAPTUREBLT);
+			ReleaseDC(IntPtr.Zero, ptWindow);
 			_gImageBackDrop.ReleaseHdc(ptDragDropBackDrop);
 			_fHaveSnapShot = true;
 			_rcSnapshot = rc;
@@ -511,7 +517,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 					rc.Location = this.PointToScreen(new Point(e.X-_dxHit,e.Y));
 					DrawDraggingImage(rc);
 				}
-				else if( AllowHeaderDrag )
+				else if( AllowHeaderDrag && _icolHit != -1 )
 				{
 					if( Math.Abs(_xHit-e.X) + Math.Abs(_yHit-e.Y) > 5 )
 					{

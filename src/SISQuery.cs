@@ -450,7 +450,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			tt.termtype=SISQuery.TermType.IsAbout;
 			tt.weight=weight;
 			tt.op=op;
-			tt.strSearch=strSearch;
+			tt.strSearch=strSearch.Replace("'","''");
 			_terms.Add(tt);
 		}
 
@@ -465,7 +465,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			tt = new Term();
 			tt.termtype=SISQuery.TermType.SearchTerm;
 			tt.columntype=coltype;
-			tt.strSearch=strSearch;
+			tt.strSearch=strSearch.Replace("'","''");
 			tt.op=op;
 			_terms.Add(tt);
 		}
@@ -751,7 +751,9 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 										break;
 									if(ty.op!=tx.op)
 										break;
-									if(tx.op==SISQuery.QueryOperator.Not)
+									if(tx.op==SISQuery.QueryOperator.Not || tx.op==SISQuery.QueryOperator.Near)
+										break;
+									if(i<_terms.Count-2 && ((Term)_terms[i+2]).op==SISQuery.QueryOperator.Near)
 										break;
 									sbSearch.AppendFormat(" {0} {1}",StringFromOp(ty.op),ty.strSearch);
 									i++;

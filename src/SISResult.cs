@@ -216,7 +216,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
             }
             else {
                 object val = this[SISQuery.ColumnType.FileType];
-                if (val != null && ((string)val).Length > 0) {
+                if (val != null && val.ToString().Length > 0) {
                     if ((SISType & SISResultType.Attachment) != 0) {
                         return SISControl.ImageCache.ImageForFile(val.ToString()+".Attach");
                     }
@@ -227,7 +227,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 
                 // Semi stupid way of getting icon for a folder (search by name)
                 val = this[SISQuery.ColumnType.DocFormat];
-                if (String.Compare((string)val, "file/folder", true) == 0) {
+                if (String.Compare(val as string, "file/folder", true) == 0) {
                     return SISControl.ImageCache.Folder;
                 }
             }

@@ -2,7 +2,8 @@
 // behind it. A connection opens for that provider only. A recordset runs the query plainly
 // over the catalog of its index (see Catalog.cs): it returns the SELECT's columns in their
 // order, for the rows in which some value holds a word quoted in the WHERE clause (every row
-// when none is quoted), at most MaxRecords of them; True and False come back as bool.
+// when none is quoted), at most MaxRecords of them; True and False come back as bool, an
+// empty value as DBNull.
 // ORDER BY and restrictions are not evaluated.
 using System;
 using System.Collections;
@@ -125,6 +126,9 @@ namespace ADODB {
 						string strValue = row[rgIndex[i]];
 						if (strValue == "True" || strValue == "False") {
 							rgValues[i] = strValue == "True";
+						}
+						else if (strValue.Length == 0) {
+							rgValues[i] = DBNull.Value;
 						}
 						else {
 							rgValues[i] = strValue;

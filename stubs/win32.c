@@ -3,7 +3,7 @@
  * built into libwin32.so beside SISCom.dll, whose SISCom.dll.config routes those DLLs here.
  * Under Mono an HICON or an HDC is a libgdiplus object: SHGetFileInfo gives a blank 16x16
  * bitmap as a file type's icon; the desktop is an off-screen bitmap, whose graphics
- * GetWindowDC gives and from which BitBlt copies. SHFileOperation deletes files, or with
+ * GetWindowDC gives, ReleaseDC deletes and from which BitBlt copies. SHFileOperation deletes files, or with
  * FOF_ALLOWUNDO moves them to the freedesktop trash ($XDG_DATA_HOME/Trash).
  */
 #include <ctype.h>
@@ -18,6 +18,7 @@
 
 int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, void *scan0, void **bitmap);
 int GdipGetImageGraphicsContext(void *image, void **graphics);
+int GdipDeleteGraphics(void *graphics);
 int GdipDrawImageRectRectI(void *graphics, void *image, int dstx, int dsty, int dstwidth, int dstheight,
 	int srcx, int srcy, int srcwidth, int srcheight, int srcunit, void *attributes, void *callback, void *data);
 
@@ -68,6 +69,11 @@ void *GetWindowDC(void *hwnd)
 		GdipCreateBitmapFromScan0(1024, 768, 0, PixelFormat32bppARGB, NULL, &desktop);
 	GdipGetImageGraphicsContext(desktop, &graphics);
 	return graphics;
+}
+
+int ReleaseDC(void *hwnd, void *dc)
+{
+	return GdipDeleteGraphics(dc) == 0;
 }
 
 /* every source is the desktop: copies a part of it into the destination's graphics */

@@ -59,6 +59,21 @@ namespace SISCom.Tests {
 			query.AddTerm(SISQuery.ColumnType.DocTitle, "foo", SISQuery.QueryOperator.And);
 			query.AddTerm(SISQuery.ColumnType.DocTitle, "bar", SISQuery.QueryOperator.Near);
 			Assert.Contains("WHERE (  Contains (DocTitle, '\"foo\"  NEAR  \"bar\"')) ORDER", Build(query));
+
+			query = new SISQuery(SISQuery.QueryType.Exact);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "foo", SISQuery.QueryOperator.And);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "bar", SISQuery.QueryOperator.And);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "baz", SISQuery.QueryOperator.Near);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "qux", SISQuery.QueryOperator.Near);
+			Assert.Contains("WHERE (  Contains (DocTitle,'foo') AND Contains (DocTitle, '\"bar\"  NEAR  \"baz\"  NEAR  \"qux\"')) ORDER", Build(query));
+		}
+
+		[Fact]
+		public void QuotesInTermsAreDoubled() {
+			SISQuery query = new SISQuery(SISQuery.QueryType.Exact);
+			query.AddTerm(SISQuery.ColumnType.DocTitle, "O'Brien", SISQuery.QueryOperator.And);
+			query.AddIsAbout("Bob's", 0.5f, SISQuery.QueryOperator.Or);
+			Assert.Contains("Contains (DocTitle,'O''Brien') OR  CONTAINS ('ISABOUT (\"Bob''s\" WEIGHT (0.5))')", Build(query));
 		}
 
 		[Fact]

@@ -31,6 +31,9 @@ namespace SISCom.Tests {
 				icons.Add(icon);
 			}
 			Assert.Equal(13, icons.Count);
+
+			TestData.Catalog("NoIcon", "Path\tDocTitle\tDOCFormat\tFileExt", "FILE:C:\\docs\\README\tnoicon\t\t");
+			Assert.Null(((SISResult) TestData.Search("NoIcon", "noicon")[0])[SISQuery.ColumnType.Icon]);
 		}
 
 		class Header : ResultHeader {
@@ -85,6 +88,10 @@ namespace SISCom.Tests {
 			header.Mouse("move", MouseButtons.Left, 190);
 			header.Mouse("up", MouseButtons.Left, 190);
 			Assert.Single(clicked);
+
+			header.Mouse("down", MouseButtons.Left, 299);
+			header.Mouse("move", MouseButtons.Left, 290);
+			header.Mouse("up", MouseButtons.Left, 290);
 			form.Close();
 		}
 	}
