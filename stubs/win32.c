@@ -3,8 +3,8 @@
  * built into libwin32.so beside SISCom.dll, whose SISCom.dll.config routes those DLLs here.
  * Under Mono an HICON or an HDC is a libgdiplus object: SHGetFileInfo gives a blank 16x16
  * bitmap as a file type's icon; the desktop is an off-screen bitmap, whose graphics
- * GetWindowDC gives, ReleaseDC deletes and from which BitBlt copies. SHFileOperation deletes files, or with
- * FOF_ALLOWUNDO moves them to the freedesktop trash ($XDG_DATA_HOME/Trash).
+ * GetWindowDC gives and ReleaseDC deletes, and from which BitBlt copies. SHFileOperation
+ * deletes files, or with FOF_ALLOWUNDO moves them to the freedesktop trash ($XDG_DATA_HOME/Trash).
  */
 #include <ctype.h>
 #include <limits.h>
