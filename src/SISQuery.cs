@@ -632,7 +632,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 
 		public void BuildQuery()
 		{
-			Term lastOne=new Term();
+			Term nextTerm=new Term();
 			StringBuilder sb=new StringBuilder();
 
 			if(_terms.Count==0 && _restrictions.Count==0)
@@ -712,11 +712,11 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 				for(int i=0; i<_terms.Count; i++)
 				{
 					Term tx = (Term)_terms[i];
-					lastOne.op=QueryOperator.And;
+					nextTerm.op=QueryOperator.And;
 					if(i<_terms.Count-1)
-						lastOne=(Term)_terms[i+1];
+						nextTerm=(Term)_terms[i+1];
 					else
-						lastOne.termtype=SISQuery.TermType.None;
+						nextTerm.termtype=SISQuery.TermType.None;
 
 					string strOp="";
 					if(!fFirst)
@@ -766,26 +766,26 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 								strFind=tx.strSearch;
 							}
 
-							if(tx.op!=SISQuery.QueryOperator.Near && (lastOne.termtype==SISQuery.TermType.None || (lastOne.termtype!=SISQuery.TermType.None && lastOne.op!=SISQuery.QueryOperator.Near)))
+							if(tx.op!=SISQuery.QueryOperator.Near && (nextTerm.termtype==SISQuery.TermType.None || (nextTerm.termtype!=SISQuery.TermType.None && nextTerm.op!=SISQuery.QueryOperator.Near)))
 							{
 								sb.AppendFormat(" {0}{1} ({2},'{3}')",strOp,strFunc,ColumnNameFromType(tx.columntype),strFind);
 							}
 							else if(tx.op!=SISQuery.QueryOperator.Near && 
-								lastOne.termtype!=SISQuery.TermType.None && 
-								lastOne.op==SISQuery.QueryOperator.Near)
+								nextTerm.termtype!=SISQuery.TermType.None && 
+								nextTerm.op==SISQuery.QueryOperator.Near)
 							{
 								sb.AppendFormat(" {0}{1} ({2}, '\"{3}\" ",strOp,strFunc,ColumnNameFromType(tx.columntype),strFind);
 							}
 							else if(tx.op==SISQuery.QueryOperator.Near && 
-								lastOne.termtype!=SISQuery.TermType.None && 
-								lastOne.op==SISQuery.QueryOperator.Near)
+								nextTerm.termtype!=SISQuery.TermType.None && 
+								nextTerm.op==SISQuery.QueryOperator.Near)
 							{
 								sb.AppendFormat(" {0} \"{1}\" ",strOp,strFind);
 							}
 							else if(tx.op==SISQuery.QueryOperator.Near)
 							{
-								if((lastOne.termtype!=SISQuery.TermType.None && lastOne.op!=SISQuery.QueryOperator.Near) ||
-									lastOne.termtype==SISQuery.TermType.None)
+								if((nextTerm.termtype!=SISQuery.TermType.None && nextTerm.op!=SISQuery.QueryOperator.Near) ||
+									nextTerm.termtype==SISQuery.TermType.None)
 								{
 									sb.AppendFormat(" {0} \"{1}\"')",strOp,strFind);
 								}
