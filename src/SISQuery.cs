@@ -360,8 +360,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 
         public SISConnection ConnectForQuery()
         {
-            SISConnection conn = new SISConnection(ConnectionString);
-            return conn;
+            return new SISConnection(ConnectionString);
         }
 
         public SISResults DoQuery(int nResults)
@@ -370,8 +369,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 	        SISConnection conn = ConnectForQuery();
   
 	        // Do the query
-            SISResults results = DoQuery(conn, nResults);
-            return results;
+            return DoQuery(conn, nResults);
         }
 
         public SISResults DoQuery(SISConnection connect, int nResults)
