@@ -34,23 +34,23 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 
 
 		public static void PauseIndexing(){
-			CGatheringManagerClass g = new CGatheringManagerClass();
-			IGatherApplications ga = g.GatherApplications;
-			foreach(IGatherApplication ag in ga){
-				IProjects ap = ag.GatherProjects;
-				foreach(IGatherProjectAdmin po in ap){
-					po.Pause();
+			CGatheringManagerClass manager = new CGatheringManagerClass();
+			IGatherApplications ga = manager.GatherApplications;
+			foreach(IGatherApplication app in ga){
+				IProjects projects = app.GatherProjects;
+				foreach(IGatherProjectAdmin project in projects){
+					project.Pause();
 				}
 			}			
 		}
 
 		public static void ResumeIndexing(){
-			CGatheringManagerClass g = new CGatheringManagerClass();
-			IGatherApplications ga = g.GatherApplications;
-			foreach(IGatherApplication ag in ga){
-				IProjects ap = ag.GatherProjects;
-				foreach(IGatherProjectAdmin po in ap){
-					po.Resume(); 
+			CGatheringManagerClass manager = new CGatheringManagerClass();
+			IGatherApplications ga = manager.GatherApplications;
+			foreach(IGatherApplication app in ga){
+				IProjects projects = app.GatherProjects;
+				foreach(IGatherProjectAdmin project in projects){
+					project.Resume(); 
 				}
 			}						
 		}
@@ -59,8 +59,8 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			_notify=new CGatherNotifyClass();
 			_notify.Init("RSApp","MyIndex",null);
 			string[] sps = StartPages;
-			foreach( string b in sps ) {
-				_notify.AddScope( b );
+			foreach( string strPage in sps ) {
+				_notify.AddScope( strPage );
 			}
 		}
 
@@ -87,16 +87,16 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 				if( _startpages == null ) {
 					try{
 						ArrayList spList = new ArrayList();
-						CGatheringManagerClass m = new CGatheringManagerClass();
-						IGatherApplications ga = m.GatherApplications;
-						foreach( IGatherApplication b in ga ) {
-							IProjects c = b.GatherProjects;
-							foreach( IGatherProjectAdmin p in c ) {
-								IGatherAdmin a = p.Gather;
-								IStartAddresses sa = a.StartAddresses;
-								foreach( MSSCTLB.IStartAddress d in sa ) {
-									MSSITLB.IStartAddress3 d3 = ((MSSITLB.IStartAddress3)d);
-									spList.Add( d3.URL.ToString() );
+						CGatheringManagerClass manager = new CGatheringManagerClass();
+						IGatherApplications ga = manager.GatherApplications;
+						foreach( IGatherApplication app in ga ) {
+							IProjects projects = app.GatherProjects;
+							foreach( IGatherProjectAdmin project in projects ) {
+								IGatherAdmin gather = project.Gather;
+								IStartAddresses sa = gather.StartAddresses;
+								foreach( MSSCTLB.IStartAddress address in sa ) {
+									MSSITLB.IStartAddress3 address3 = (MSSITLB.IStartAddress3)address;
+									spList.Add( address3.URL );
 								}
 							}
 						}
@@ -117,8 +117,8 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 					StringBuilder builder = new StringBuilder();
 					if( pages != null ) {
 						for( int i = 0; i < pages.Length; ++i ) {
-							string c = pages[i].ToUpper();
-							if( c.IndexOf( "MAIL:" ) == 0 ) {
+							string strPage = pages[i].ToUpper();
+							if( strPage.IndexOf( "MAIL:" ) == 0 ) {
 								builder.Append( pages[i].Substring( 7 ) );
 								builder.Append( "\n" );
 							}
