@@ -227,62 +227,62 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			_stopwords = new ArrayList();
 
 
-			string u="";
+			string strLanguage="";
 			switch (cultureinfo.LCID){
 				case 1033:
-					u="ENU";
+					strLanguage="ENU";
 					break;
 
 				case 2057:
-					u="ENG";
+					strLanguage="ENG";
 					break;
 
 				case 3082:
-					u="ESN";
+					strLanguage="ESN";
 					break;
 
 				case 1028:
-					u="CHT";
+					strLanguage="CHT";
 					break;
 
 				case 2052:
-					u="CHS";
+					strLanguage="CHS";
 					break;
 
 				case 1031:
-					u="DEU";
+					strLanguage="DEU";
 					break;
 
 				case 1036:
-					u="FRA";
+					strLanguage="FRA";
 					break;
 
 				case 1040:
-					u="ITA";
+					strLanguage="ITA";
 					break;
 
 				case 1041:
-					u="JPN";
+					strLanguage="JPN";
 					break;
 
 				case 1042:
-					u="KOR";
+					strLanguage="KOR";
 					break;
 
 				case 1043:
-					u="NLD";
+					strLanguage="NLD";
 					break;
 
 				case 1053:
-					u="SVE";
+					strLanguage="SVE";
 					break;
 
 				case 1054:
-					u="THA";
+					strLanguage="THA";
 					break;
 
 				default:
-					u="ENU";
+					strLanguage="ENU";
 					break;
 			}
 
@@ -293,7 +293,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 				if(strRSInfo!=null && strRSInfo.Length > 0){
 					StringBuilder nsFile = new StringBuilder();
 						nsFile.AppendFormat("{0}\\data\\config\\noise{1}.txt",
-							strRSInfo,u);
+							strRSInfo,strLanguage);
 
 					GetStopWordsFromPath(nsFile.ToString());
 				}
@@ -306,62 +306,62 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			CultureInfo cultureinfo = Thread.CurrentThread.CurrentCulture;
 			_stopwords = new ArrayList();
 
-			string u="";
+			string strLanguage="";
 			switch (cultureinfo.LCID){
 				case 1033:
-					u="ENU";
+					strLanguage="ENU";
 					break;
 
 				case 2057:
-					u="ENG";
+					strLanguage="ENG";
 					break;
 
 				case 3082:
-					u="ESN";
+					strLanguage="ESN";
 					break;
 
 				case 1028:
-					u="CHT";
+					strLanguage="CHT";
 					break;
 
 				case 2052:
-					u="CHS";
+					strLanguage="CHS";
 					break;
 
 				case 1031:
-					u="DEU";
+					strLanguage="DEU";
 					break;
 
 				case 1036:
-					u="FRA";
+					strLanguage="FRA";
 					break;
 
 				case 1040:
-					u="ITA";
+					strLanguage="ITA";
 					break;
 
 				case 1041:
-					u="JPN";
+					strLanguage="JPN";
 					break;
 
 				case 1042:
-					u="KOR";
+					strLanguage="KOR";
 					break;
 
 				case 1043:
-					u="NLD";
+					strLanguage="NLD";
 					break;
 
 				case 1053:
-					u="SVE";
+					strLanguage="SVE";
 					break;
 
 				case 1054:
-					u="THA";
+					strLanguage="THA";
 					break;
 
 				default:
-					u="ENU";
+					strLanguage="ENU";
 					break;
 			}
 			string strIQPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
@@ -369,7 +369,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 				int iLastBackSlash=strIQPath.LastIndexOfAny(new char[] {'\\', '/'});
 				StringBuilder nsFile = new StringBuilder();
 				nsFile.AppendFormat("{0}\\noise{1}.txt",
-					strIQPath.Substring(0,iLastBackSlash),u);
+					strIQPath.Substring(0,iLastBackSlash),strLanguage);
 
 				GetStopWordsFromPath(nsFile.ToString());
 			}
