@@ -119,7 +119,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 						for( int i = 0; i < pages.Length; ++i ) {
 							string strPage = pages[i].ToUpper();
 							if( strPage.IndexOf( "MAIL:" ) == 0 ) {
-								builder.Append( pages[i].Substring( 7 ) );
+								builder.Append( pages[i].Substring( __strMail.Length ) );
 								builder.Append( "\n" );
 							}
 						}
