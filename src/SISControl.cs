@@ -485,11 +485,6 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
                     _ntfilehelper = new CNTFileHelperClass();
                 }
 
-
-                StringBuilder strBuilder = new StringBuilder(strPath);
-                strBuilder.Replace('/', '\\');
-
-
                 _ntfilehelper.AddPropToFile(strFullPath, strTag, strValue, fReplace ? 1 : 0);
                 return true;
             }
