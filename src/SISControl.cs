@@ -366,10 +366,10 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			}
 			string strIQPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 			if(strIQPath!=null && strIQPath.Length > 0){
-				int iLastBackSlash=strIQPath.LastIndexOfAny(new char[] {'\\', '/'});
+				int iLastSeparator=strIQPath.LastIndexOfAny(new char[] {'\\', '/'});
 				StringBuilder nsFile = new StringBuilder();
 				nsFile.AppendFormat("{0}\\noise{1}.txt",
-					strIQPath.Substring(0,iLastBackSlash),strLanguage);
+					strIQPath.Substring(0,iLastSeparator),strLanguage);
 
 				GetStopWordsFromPath(nsFile.ToString());
 			}
