@@ -846,7 +846,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 				if (String.Compare(strShelltoOpen, 0, "FILE:", 0, "FILE:".Length, true) == 0) {
 					// if this has pretended it has cache file and is actually local file, need to use 
 					// actual file name not the URL otherwise open will fail...
-					strShelltoOpen = '"' + strShelltoOpen.Substring(5) + '"';
+					strShelltoOpen = '"' + strShelltoOpen.Substring(SISControl.__strFile.Length) + '"';
 				}
 				System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo();
 				psi.FileName = strShelltoOpen;
@@ -868,7 +868,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 
 				if (String.Compare(strShelltoOpen, 0, "FILE:", 0, "FILE:".Length, true) == 0) {
 					// avoid file: protocol - pass it to shell to launch correct application
-					strShelltoOpen = '"' + strShelltoOpen.Substring(5) + '"';
+					strShelltoOpen = '"' + strShelltoOpen.Substring(SISControl.__strFile.Length) + '"';
 				}
 				System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo();
 				psi.FileName = strShelltoOpen;
