@@ -604,7 +604,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 						outlookapp = new Microsoft.Office.Interop.Outlook.ApplicationClass();
 					}
 
-					outlookNS = (Microsoft.Office.Interop.Outlook.NameSpace) outlookapp.GetNamespace("MAPI");
+					outlookNS = outlookapp.GetNamespace("MAPI");
 
 					// log into MAPI using named profile
 					outlookNS.Logon(strProfile, "", 0, 0);
@@ -788,7 +788,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
                     Microsoft.Office.Interop.Outlook.Application outlookapp = new Microsoft.Office.Interop.Outlook.ApplicationClass();
 
                     // get the global namespace and log into it (saved for life of SISResult to enable correct startup of Outlook from shortcut)
-                    staticNamespace = (Microsoft.Office.Interop.Outlook.NameSpace)outlookapp.GetNamespace("MAPI");
+                    staticNamespace = outlookapp.GetNamespace("MAPI");
                     staticNamespace.Logon("", "", 0, 0);
                 }
             }

@@ -12,12 +12,12 @@ namespace Microsoft.Office.Interop.Outlook {
 	}
 
 	public interface Application {
-		object GetNamespace(string Type);
+		NameSpace GetNamespace(string Type);
 		object CreateItem(OlItemType ItemType);
 	}
 
 	public class ApplicationClass : Application {
-		public object GetNamespace(string Type) {
+		public NameSpace GetNamespace(string Type) {
 			return new NameSpace(this);
 		}
 
