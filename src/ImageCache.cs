@@ -132,7 +132,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 				strExt = strExt.Substring(0, indexAttach);
 			}
 
-			IntPtr hImgSmall = Win32.SHGetFileInfo(strExt, 0x80, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON|Win32.SHGFI_SMALLICON|Win32.SHGFI_USEFILEATTRIBUTES);
+			IntPtr hImgSmall = Win32.SHGetFileInfo(strExt, Win32.FILE_ATTRIBUTE_NORMAL, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON|Win32.SHGFI_SMALLICON|Win32.SHGFI_USEFILEATTRIBUTES);
 
 			if (hImgSmall != IntPtr.Zero) {
 				IntPtr hIcon = shinfo.hIcon;
