@@ -118,7 +118,7 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom {
 			if (strFileType == null)
 				return null;
             
-			string strExt = "." + strFileType.ToString();
+			string strExt = "." + strFileType;
 
 			if (_htImages.Contains(strExt)) {
 				return (Image) _htImages[strExt];
