@@ -533,9 +533,9 @@ namespace Microsoft.Research.ASI.Adapt.Projects.SISCom
 			}
 			else
 			{
-				bool	bT;
-				HitTest(e.X, e.Y, out bT);
-				if( bT )
+				bool	bInSplitter;
+				HitTest(e.X, e.Y, out bInSplitter);
+				if( bInSplitter )
 					Cursor = Cursors.VSplit;
 				else
 					Cursor = Cursors.Arrow;
